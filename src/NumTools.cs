@@ -1,0 +1,176 @@
+using System;
+using System.Windows.Forms;
+
+namespace CalculatorCoreModule
+{
+    /// <summary>
+    /// Структура, хранящая двумерный вектор
+    /// </summary>
+    public struct Vector
+    {
+        /// <summary>
+        /// Координата x
+        /// </summary>
+        public double x;
+        /// <summary>
+        /// Координата y
+        /// </summary>
+        public double y;
+
+        /// <summary>
+        /// Конструктор для инициализации
+        /// </summary>
+        /// <param name="_x">Координата x</param>
+        /// <param name="_y">Координата y</param>
+        public Vector(double _x, double _y)
+        {
+            x = _x;
+            y = _y;
+        }
+    }
+
+    /// <summary>
+    /// Класс - решатель системы нелинейных уравнений методом Ньютона
+    /// </summary>
+    public class EqSystem
+    {
+        /// <summary>
+        /// Шаг, аргумент для вычисления производной
+        /// </summary>
+        public const double h = 0.05;
+        /// <summary>
+        /// Желаемая точность
+        /// </summary>
+        public double prec;
+        /// <summary>
+        /// Вернет количество итераций для расчета
+        /// </summary>
+        public int counter;
+        /// <summary>
+        /// True - одно уравнение, False - система
+        /// </summary>
+        public bool OneEquation;
+        /// <summary>
+        /// Дерево первого уравнения
+        /// </summary>
+        public TreeElement func_f;
+        /// <summary>
+        /// Дерево второго уравнения
+        /// </summary>
+        public TreeElement func_g;
+
+        /// <summary>
+        /// Конструктор для класса с двумя уравнениями
+        /// </summary>
+        /// <param name="f">Дерево первого уравнения</param>
+        /// <param name="g">Дерево второго уравнения</param>
+        /// <param name="_p">Желаемая точность</param>
+        public EqSystem(TreeElement f, TreeElement g, double _p)
+        { func_f = f; func_g = g; prec = _p; OneEquation = false; }
+
+        /// <summary>
+        /// Вычисляет значение Первой функции системы, соответсвтующей вектору
+        /// </summary>
+        /// <param name="v">Вектор аргументов</param>
+        /// <returns>Значение</returns>
+        public double f(Vector v)
+        {
+            double x = v.x, y = v.y;
+            return Formula.CountFunction(func_f, x, y);
+        }
+
+        /// <summary>
+        /// Вычисляет значение Второй функции системы, соответсвтующей вектору
+        /// </summary>
+        /// <param name="v">Вектор аргументов</param>
+        /// <returns>Значение</returns>
+        public double g(Vector v)
+        {
+            double x = v.x, y = v.y;
+            return Formula.CountFunction(func_g, x, y);
+        }
+
+        //частные производные
+
+        public double fx(Vector v)
+        {
+            double x = v.x, y = v.y;
+            // This is a forward difference with step h = 0.05, so the derivative error is of order
+            // h.
+            return (Formula.CountFunction(func_f, x + h, y) - Formula.CountFunction(func_f, x, y)) / h;
+        }
+
+        public double fy(Vector v)
+        {
+            double x = v.x, y = v.y;
+            return (Formula.CountFunction(func_f, x, y + h) - Formula.CountFunction(func_f, x, y)) / h;
+        }
+
+        public double gx(Vector v)
+        {
+            double x = v.x, y = v.y;
+            return (Formula.CountFunction(func_g, x + h, y) - Formula.CountFunction(func_g, x, y)) / h;
+        }
+
+        public double gy(Vector v)
+        {
+            double x = v.x, y = v.y;
+            return (Formula.CountFunction(func_g, x, y + h) - Formula.CountFunction(func_g, x, y)) / h;
+        }
+
+        /// <summary>
+        /// Решает систему методом Ньютона
+        /// </summary>
+        /// <param name="xs">Вектор с начальными приближениями</param>
+        /// <returns>Вектор найденного решения</returns>
+        public Vector Solve(Vector xs)
+        {
+            LinearSystem s = new LinearSystem(2);
+            Vector X = xs;
+            double dx = 0, dy = 0;
+            // Only the system branch increments counter; the single-equation branch leaves it at
+            // zero.
+            counter = 0;
+            if (OneEquation)
+            {
+                do
+                {
+                    // This is a Newton step on x alone, and y keeps its starting value. If fx is
+                    // zero, the step becomes infinity or NaN.
+                    dx = -f(X) / fx(X);
+                    // The loop stops when the step is smaller than prec, so the returned x does
+                    // not include that last small step.
+                    if (Math.Abs(dx) < prec) break;
+                    X.x = X.x + dx;
+                }
+                while (true);
+                return X;
+            }
+            do
+            {
+                // These rows form the Jacobian built from forward-difference partial derivatives.
+                s.a[0, 0] = fx(X); s.a[0, 1] = fy(X);
+                s.a[1, 0] = gx(X); s.a[1, 1] = gy(X);
+
+                // The right side holds negated residuals, so the solution is the correction that
+                // is added to X.
+                s.b[0] = -f(X);
+                s.b[1] = -g(X);
+
+                bool singl = s.Gauss();
+                // After the message the iteration goes on with whatever values are in s.x.
+                if (!singl) MessageBox.Show("Не возможно найти решение");
+
+                dx = s.x[0];
+                dy = s.x[1];
+                // The loop stops only when both components of the correction are below prec.
+                if (Math.Abs(dx) < prec && Math.Abs(dy) < prec) break;
+                X.x = X.x + dx;
+                X.y = X.y + dy;
+                counter++;
+            }
+            while (true);
+            return X;
+        }
+    }
+}

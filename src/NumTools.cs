@@ -173,4 +173,80 @@ namespace CalculatorCoreModule
             return X;
         }
     }
+
+    /// <summary>
+    /// Класс - решатель системы линейных уравнений a*x = b методом Гаусса
+    /// </summary>
+    public class LinearSystem
+    {
+        /// <summary>
+        /// Порядок системы
+        /// </summary>
+        public int n;
+        /// <summary>
+        /// Матрица коэффициентов
+        /// </summary>
+        public double[,] a;
+        /// <summary>
+        /// Столбец свободных членов
+        /// </summary>
+        public double[] b;
+        /// <summary>
+        /// Вернет решение
+        /// </summary>
+        public double[] x;
+
+        /// <summary>
+        /// Конструктор по порядку системы
+        /// </summary>
+        /// <param name="_n">Количество неизвестных</param>
+        public LinearSystem(int _n)
+        {
+            n = _n;
+            a = new double[n, n];
+            b = new double[n];
+            x = new double[n];
+        }
+
+        /// <summary>
+        /// Решает систему методом Гаусса с выбором главного элемента (a и b при этом меняются)
+        /// </summary>
+        /// <returns>True - решение найдено, False - матрица вырождена (x остается нулевым)</returns>
+        public bool Gauss()
+        {
+            x = new double[n];
+            for (int k = 0; k < n; k++)
+            {
+                // главный элемент столбца
+                int m = k;
+                for (int i = k + 1; i < n; i++)
+                    if (Math.Abs(a[i, k]) > Math.Abs(a[m, k]))
+                        m = i;
+                if (a[m, k] == 0)
+                    return false;
+                for (int j = 0; j < n; j++)
+                {
+                    double t = a[k, j]; a[k, j] = a[m, j]; a[m, j] = t;
+                }
+                double tb = b[k]; b[k] = b[m]; b[m] = tb;
+                // исключение неизвестной из нижних строк
+                for (int i = k + 1; i < n; i++)
+                {
+                    double q = a[i, k] / a[k, k];
+                    for (int j = k; j < n; j++)
+                        a[i, j] -= q * a[k, j];
+                    b[i] -= q * b[k];
+                }
+            }
+            // обратный ход
+            for (int i = n - 1; i >= 0; i--)
+            {
+                double s = b[i];
+                for (int j = i + 1; j < n; j++)
+                    s -= a[i, j] * x[j];
+                x[i] = s / a[i, i];
+            }
+            return true;
+        }
+    }
 }

@@ -96,7 +96,7 @@ namespace CalculatorCoreModule
             {
                 s += Math.Pow((Value(x[i]) - y[i]), 2);
             }
-            s /= 10;
+            s /= CountPoints;
             er = Math.Sqrt(s);
 
             //коэффициент детермированности (насколько хорошо точки выбраны)

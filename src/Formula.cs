@@ -111,10 +111,12 @@ namespace CalculatorCoreModule
 
 
                 // Trailing digits count only when no marker was seen, so "12°30" keeps 12 and
-                // drops the 30. When dos is 0 this branch is reached only after the first TryParse
-                // failed, so this second parse fails as well.
+                // drops the 30. Text that is no number, such as "e", is refused.
                 if (dos == 0)
-                    d = double.TryParse(s, out _val);
+                    if (!double.TryParse(s, out _val))
+                    {
+                        val = 0; return false;
+                    }
                 s = "";
             }
             // Example: 12°30′15″ gives 12 + 30/60 + 15/3600 = 12.504166…
@@ -166,8 +168,9 @@ namespace CalculatorCoreModule
             {
                 ch = str1[i];
                 // A factor starts only at a letter, digit or '(' and only while no operator is
-                // pending, so a leading '-' or other sign never opens a factor here.
-                if ((Char.IsLetter(ch) || Char.IsDigit(ch) || ch == '(') && (Mode == Expression.NONE) && (!sign))
+                // pending; a '-' opens a factor only at index 0, and that factor's ParseString
+                // applies it.
+                if ((Char.IsLetter(ch) || Char.IsDigit(ch) || ch == '(' || (ch == '-' && i == 0)) && (Mode == Expression.NONE) && (!sign))
                 {
                     Mode = Expression.OTHER;
                     tmp = "";
@@ -379,13 +382,18 @@ namespace CalculatorCoreModule
             }
             if (Mode == Expression.OTHER)
             {
+                // The last term keeps priority through ParseString when terms were split off
+                // before it; a lone term would recurse without end there.
                 if (!Minus)
                 {
-                    t = ProcessString(tmp);
+                    if (cpos > 0)
+                        t = ParseString(tmp);
+                    else
+                        t = ProcessString(tmp);
                 }
                 else
                 {
-                    t = TreeElement.NewFunction("minus", ProcessString(tmp), null);
+                    t = TreeElement.NewFunction("minus", ParseString(tmp), null);
                     Minus = false;
                 }
                 if (SimpleMinus)
@@ -658,7 +666,7 @@ namespace CalculatorCoreModule
                 {
                     // Only the first top-level ';' separates arguments, so a call has at most two
                     // arguments, stored in t1 and s.
-                    if ((ch == ';') && (argmode == 0))
+                    if ((ch == ';') && (argmode == 0) && (parentc == 0))
                     {
                         t1 = ParseString(new string(InString, StartArgs, NumArgs));
                         argmode = 1;
@@ -676,7 +684,7 @@ namespace CalculatorCoreModule
                     if (ch == ')' && parentc == 0)
                     {
                         if (argmode == 0)
-                            t1 = ProcessString(new string(InString, StartArgs, NumArgs));
+                            t1 = ParseString(new string(InString, StartArgs, NumArgs));
                         else
                             s = ParseString(new string(InString, StartArgs, NumArgs));
                         ExprMode = Expression.NONE;

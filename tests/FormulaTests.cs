@@ -22,6 +22,38 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadsE()
+        {
+            Assert.Equal(Math.E, Eval("e"), 10);
+            Assert.Equal(2 * Math.E, Eval("2*e"), 10);
+            Assert.Equal(1, Eval("ln(e)"), 10);
+        }
+
+        [Fact]
+        public void KeepsPriorityInOneArgument()
+        {
+            Assert.Equal(Math.Sin(7), Eval("sin(1+2*3)"), 10);
+            Assert.Equal(Math.Sin(-4), Eval("sin(1-2-3)"), 10);
+        }
+
+        [Fact]
+        public void KeepsLeadingMinusOfProduct()
+        {
+            Assert.Equal(-6, Eval("-2*3"), 10);
+            Assert.Equal(-6, Eval("-(1+2)*2"), 10);
+            Assert.Equal(-0.5, Eval("-2/4"), 10);
+            Assert.Equal(-2 * Math.Sin(1), Eval("-sin(1)*2"), 10);
+        }
+
+        [Fact]
+        public void KeepsPriorityInLastTerm()
+        {
+            Assert.Equal(19, Eval("1+2*3^2"), 10);
+            Assert.Equal(1.375, Eval("1+2*3/2/8"), 10);
+            Assert.Equal(-17, Formula.CountFunction(Formula.ParseString("1-x*y^2"), 2, 3), 10);
+        }
+
+        [Fact]
         public void ReadsNumberLiteral()
         {
             double v;
@@ -61,6 +93,15 @@ namespace Tests
             Assert.Equal(7, Eval("f(2;3)"));
             Assert.Equal(1, Eval("f(2)"));
             Assert.Equal("Unknown function!", Assert.Throws<Exception>(() => Eval("q(1)")).Message);
+        }
+
+        [Fact]
+        public void SplitsArgumentsAtTopLevel()
+        {
+            Calculator.UserFunctions.Add(new USERFUNC("hyp", "sqrt(x^2+y^2)"));
+            Calculator.UserFunctions.Add(new USERFUNC("sq", "x*x"));
+            Assert.Equal(25, Eval("sq(hyp(3;4))"), 10);
+            Assert.Equal(1, Eval("log(hyp(3;4);5)"), 10);
         }
 
         [Fact]

@@ -81,6 +81,19 @@ namespace Tests
         }
 
         [Fact]
+        public void CountsRootMeanSquareDeviation()
+        {
+            Approx app = new Approx(4);
+            app.x = new double[] { 0, 1, 2, 3 };
+            app.y = new double[] { 1, 0, 2, 1 };
+            app.GetParab();
+            Assert.Equal(0, app.a, 8);
+            Assert.Equal(0.2, app.b, 8);
+            Assert.Equal(0.7, app.c, 8);
+            Assert.Equal(Math.Sqrt(0.45), app.er, 8);
+        }
+
+        [Fact]
         public void InterpolatesTable()
         {
             Assert.Equal("Не задана таблица интерполяции", Assert.Throws<Exception>(() => Eval("interp(1)")).Message);

@@ -180,10 +180,6 @@ namespace CalculatorCoreModule
     public class LinearSystem
     {
         /// <summary>
-        /// Порядок системы
-        /// </summary>
-        public int n;
-        /// <summary>
         /// Матрица коэффициентов
         /// </summary>
         public double[,] a;
@@ -199,10 +195,9 @@ namespace CalculatorCoreModule
         /// <summary>
         /// Конструктор по порядку системы
         /// </summary>
-        /// <param name="_n">Количество неизвестных</param>
-        public LinearSystem(int _n)
+        /// <param name="n">Количество неизвестных</param>
+        public LinearSystem(int n)
         {
-            n = _n;
             a = new double[n, n];
             b = new double[n];
             x = new double[n];
@@ -214,6 +209,7 @@ namespace CalculatorCoreModule
         /// <returns>True - решение найдено, False - матрица вырождена (x остается нулевым)</returns>
         public bool Gauss()
         {
+            int n = b.Length;
             x = new double[n];
             for (int k = 0; k < n; k++)
             {

@@ -19,7 +19,7 @@ namespace CalculatorCoreModule
             PointF focus = new PointF(0, 0);
             int i = 0;
             Pen p = pen;
-            Brush bs = new SolidBrush(Color.Black);
+            Brush bs = Brushes.Black;
             // Flipping the Y axis puts the origin at the bottom-left corner, so larger Y values
             // are drawn higher.
             g.TranslateTransform(0, Height);
@@ -27,8 +27,8 @@ namespace CalculatorCoreModule
             bool flag1 = true;
             // Axis lines are placed where y = 0 and x = 0 fall. Equal Min and Max values make
             // these divisions, and the ones below, produce infinities.
-            g.DrawLine(new Pen(Color.Black), 0, (-MinY * Height) / (MaxY - MinY), Width, (-MinY * Height) / (MaxY - MinY));
-            g.DrawLine(new Pen(Color.Black), -MinX * Width / (MaxX - MinX), 0, -MinX * Width / (MaxX - MinX), Height);
+            g.DrawLine(Pens.Black, 0, (-MinY * Height) / (MaxY - MinY), Width, (-MinY * Height) / (MaxY - MinY));
+            g.DrawLine(Pens.Black, -MinX * Width / (MaxX - MinX), 0, -MinX * Width / (MaxX - MinX), Height);
             for (i = 0; i < points.Count; i++)
             {
                 PointF pf = (PointF)points[i];

@@ -119,8 +119,12 @@ namespace CalculatorCoreModule
                     }
                 s = "";
             }
-            // Example: 12°30′15″ gives 12 + 30/60 + 15/3600 = 12.504166…
-            _val = _val + deg / 60.0 + min / 3600.0;
+            // Example: 12°30′15″ gives 12 + 30/60 + 15/3600 = 12.504166…, and a leading '-'
+            // negates the minutes and seconds as well.
+            if (str.Trim().IndexOf('-') == 0)
+                _val = _val - deg / 60.0 - min / 3600.0;
+            else
+                _val = _val + deg / 60.0 + min / 3600.0;
             // In radian mode the literal is treated as degrees and converted, so that a DMS angle
             // always means degrees.
             if (!UseDegrees)
@@ -327,10 +331,10 @@ namespace CalculatorCoreModule
                             K++;
 
 
-                        // A '-' right after 'E' belongs to an exponent such as 1E-5 and must not
-                        // split terms. No term can start at index 0 with a '-', so str1[i - 1] is
-                        // always in range here.
-                        if ((ch == '-') && (str1[i - 1] == 'E'))
+                        // A '-' right after 'E', or after 'e' that follows a digit, belongs to an
+                        // exponent such as 1E-5 or 1e-5 and must not split terms. No term can
+                        // start at index 0 with a '-', so str1[i - 1] is always in range here.
+                        if ((ch == '-') && (str1[i - 1] == 'E' || (str1[i - 1] == 'e' && i > 1 && Char.IsDigit(str1[i - 2]))))
                         {
                             tmp = tmp + ch;
                             continue;
@@ -875,7 +879,7 @@ namespace CalculatorCoreModule
                     {
                         
                         // In degree mode the argument is converted to radians before Math.Sin. The
-                        // hyperbolic functions below are converted the same way.
+                        // hyperbolic functions below take no angle and are not converted.
                         if (UseDegrees)
                             return Math.Sin(Calculator.DegToRadian(CountFormula(f.l)));
                         else
@@ -897,24 +901,15 @@ namespace CalculatorCoreModule
                     }
                     if (f.name == "sinh")
                     {
-                       if (UseDegrees)
-                            return Math.Sinh(Calculator.DegToRadian(CountFormula(f.l)));
-                        else
-                            return Math.Sinh(CountFormula(f.l));
+                        return Math.Sinh(CountFormula(f.l));
                     }
                     if (f.name == "cosh")
                     {
-                        if (UseDegrees)
-                            return Math.Cosh(Calculator.DegToRadian(CountFormula(f.l)));
-                        else
-                            return Math.Cosh(CountFormula(f.l));
+                        return Math.Cosh(CountFormula(f.l));
                     }
                     if (f.name == "tanh")
                     {
-                        if (UseDegrees)
-                            return Math.Tanh(Calculator.DegToRadian(CountFormula(f.l)));
-                        else
-                            return Math.Tanh(CountFormula(f.l));
+                        return Math.Tanh(CountFormula(f.l));
                     }
                     if (f.name == "arcsin")
                     {
@@ -1072,24 +1067,15 @@ namespace CalculatorCoreModule
                     }
                     if (f.name == "sinh")
                     {
-                        if (UseDegrees)
-                            return Math.Sinh(Calculator.DegToRadian(CountFunction(f.l, x, y)));
-                        else
-                            return Math.Sinh(CountFunction(f.l, x, y));
+                        return Math.Sinh(CountFunction(f.l, x, y));
                     }
                     if (f.name == "cosh")
                     {
-                        if (UseDegrees)
-                            return Math.Cosh(Calculator.DegToRadian(CountFunction(f.l, x, y)));
-                        else
-                            return Math.Cosh(CountFunction(f.l, x, y));
+                        return Math.Cosh(CountFunction(f.l, x, y));
                     }
                     if (f.name == "tanh")
                     {
-                        if (UseDegrees)
-                            return Math.Tanh(Calculator.DegToRadian(CountFunction(f.l, x, y)));
-                        else
-                            return Math.Tanh(CountFunction(f.l, x, y));
+                        return Math.Tanh(CountFunction(f.l, x, y));
                     }
                     if (f.name == "arcsin")
                     {

@@ -3,7 +3,7 @@ using System;
 namespace CalculatorCoreModule
 {
     /// <summary>
-    /// Класс вычисления численных интегралов (метод Симпсона h = 0.001)
+    /// Класс вычисления численных интегралов (метод Симпсона, шаг не больше h = 0.001)
     /// </summary>
     public class Integral
     {
@@ -71,27 +71,28 @@ namespace CalculatorCoreModule
         {
             int i;
             double S = 0;
-            // The step count is rounded up. For example, 0..1 gives 1000 steps. If the width is
-            // not a multiple of h, the last node is moved onto x2, so the last step is shorter.
+            // The step count is rounded up to an even number, since Simpson's rule takes steps in
+            // pairs, and the step is shortened so that n steps fill [x1; x2] exactly. For
+            // example, 0..1 gives 1000 steps of h.
             n = (int)Math.Ceiling((x2 - x1) / h);
+            n += n % 2;
+            double step = (x2 - x1) / n;
             x = new double[n + 1];
             y = new double[n + 1];
             x[0] = x1;
             y[0] = function(x1);
             for (i = 1; i <= n; ++i)
             {
-                x[i] = x[i - 1] + h;
+                x[i] = x[i - 1] + step;
                 y[i] = function(x[i]);
             }
             // This overwrites the accumulated node so that rounding drift from repeated addition
             // cannot shift the right end.
             x[n] = x2;
             y[n] = function(x2);
-            // Simpson's rule takes steps in pairs, so with an odd n the final step is left out of
-            // the sum.
             for (i = 0; i <= n / 2- 1; ++i)
             {
-                S += ((double)h / 3) * (y[2 * i] + 4 * y[2 * i + 1] + y[2 + 2 * i]);
+                S += (step / 3) * (y[2 * i] + 4 * y[2 * i + 1] + y[2 + 2 * i]);
             }
             return S;
         }

@@ -139,11 +139,12 @@ namespace CalculatorCoreModule
                     // zero, the step becomes infinity or NaN.
                     dx = -f(X) / fx(X);
                     // The loop stops when the step is smaller than prec, so the returned x does
-                    // not include that last small step.
+                    // not include that last small step. It also stops when x is no longer finite
+                    // (zero derivative or divergence), and that NaN or infinity is returned.
                     if (Math.Abs(dx) < prec) break;
                     X.x = X.x + dx;
                 }
-                while (true);
+                while (!double.IsNaN(X.x) && !double.IsInfinity(X.x));
                 return X;
             }
             do
@@ -158,18 +159,19 @@ namespace CalculatorCoreModule
                 s.b[1] = -g(X);
 
                 bool singl = s.Gauss();
-                // After the message the iteration goes on with whatever values are in s.x.
+                // After the message s.x holds zeros, so the check below stops the loop at X.
                 if (!singl) MessageBox.Show("Не возможно найти решение");
 
                 dx = s.x[0];
                 dy = s.x[1];
-                // The loop stops only when both components of the correction are below prec.
+                // The loop stops when both components of the correction are below prec, or when
+                // X is no longer finite, and that NaN or infinity is returned.
                 if (Math.Abs(dx) < prec && Math.Abs(dy) < prec) break;
                 X.x = X.x + dx;
                 X.y = X.y + dy;
                 counter++;
             }
-            while (true);
+            while (!double.IsNaN(X.x + X.y) && !double.IsInfinity(X.x + X.y));
             return X;
         }
     }

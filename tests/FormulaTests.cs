@@ -11,6 +11,7 @@ namespace Tests
         {
             Assert.Equal(16.00001, Eval("2*(3+4)-sin(pi/2)+log(8;2)+1E-5"), 10);
             Assert.Equal(-1.5, Eval("-(2,5-1)"), 10);
+            Assert.Equal(1.2, Eval("1+2e-1"), 10);
         }
 
         [Fact]
@@ -64,6 +65,8 @@ namespace Tests
             Formula.UseDegrees = true;
             Assert.True(Formula.ParseNumericString("12°30′15″", out v));
             Assert.Equal(12 + 30 / 60.0 + 15 / 3600.0, v, 10);
+            Assert.True(Formula.ParseNumericString("-12°30′15″", out v));
+            Assert.Equal(-(12 + 30 / 60.0 + 15 / 3600.0), v, 10);
         }
 
         [Fact]
@@ -72,6 +75,8 @@ namespace Tests
             Formula.UseDegrees = true;
             Assert.Equal(0.5, Eval("sin(30)"), 10);
             Assert.Equal(30, Eval("arcsin(0,5)"), 10);
+            Assert.Equal(Math.Sinh(1), Eval("sinh(1)"), 10);
+            Assert.Equal(Math.Cosh(1), new USERFUNC("ch", "cosh(x)").GetValue(1, 0), 10);
         }
 
         [Fact]

@@ -14,6 +14,8 @@ namespace Tests
             Assert.False(integral.SetInterval(3, 0));
             Assert.True(integral.SetInterval(0, 3));
             Assert.Equal(9, integral.GetIntegral(), 6);
+            Assert.True(integral.SetInterval(2, 2.001));
+            Assert.Equal((Math.Pow(2.001, 3) - 8) / 3, integral.GetIntegral(), 10);
         }
 
         [Fact]
@@ -24,6 +26,8 @@ namespace Tests
             Assert.Equal(4, v.x, 6);
             Assert.Equal(3, v.y, 6);
             Assert.True(eq.counter > 0);
+            eq = new EqSystem(Formula.ParseString("sqrt(x)+y-3"), Formula.ParseString("x-y-1"), 1E-8);
+            Assert.True(double.IsNaN(eq.Solve(new Vector(-5, 0)).x));
         }
 
         [Fact]
@@ -32,6 +36,9 @@ namespace Tests
             EqSystem eq = new EqSystem(Formula.ParseString("x^2-2"), null, 1E-8);
             eq.OneEquation = true;
             Assert.Equal(Math.Sqrt(2), eq.Solve(new Vector(1, 0)).x, 6);
+            eq = new EqSystem(Formula.ParseString("arctan(x)"), null, 1E-8);
+            eq.OneEquation = true;
+            Assert.True(double.IsInfinity(eq.Solve(new Vector(2, 0)).x));
         }
 
         [Fact]

@@ -57,8 +57,8 @@ namespace CalculatorCoreModule
         public static void ToStandardFormat(double x, out double mant, out double ord)  // перевод в стандартный вид
         {
             int power = (int)Math.Floor(Math.Log10(x));
-            mant = x / Math.Pow(10, (double)power);
-            ord = (double)power;
+            mant = x / Math.Pow(10, power);
+            ord = power;
         }
         public static Inter it = null;
         public static Approx app = null;

@@ -18,8 +18,6 @@ namespace CalculatorCoreModule
             float kx, ky;
             PointF focus = new PointF(0, 0);
             int i = 0;
-            Pen p = pen;
-            Brush bs = Brushes.Black;
             // Flipping the Y axis puts the origin at the bottom-left corner, so larger Y values
             // are drawn higher.
             g.TranslateTransform(0, Height);
@@ -34,7 +32,7 @@ namespace CalculatorCoreModule
                 PointF pf = (PointF)points[i];
 
                 ky = (pf.Y - MinY) / (MaxY - MinY) * Height;                // координаты экранные
-                kx = (((PointF)points[i]).X - MinX) / (MaxX - MinX) * Width;
+                kx = (pf.X - MinX) / (MaxX - MinX) * Width;
                 // The first point only sets the start, so the polyline draws a zero-length segment
                 // there.
                 if (flag1)
@@ -45,12 +43,12 @@ namespace CalculatorCoreModule
                 switch (style)
                 {
                     case DiagramStyle.POLYGON:
-                        g.DrawLine(p, focus, new PointF(kx, ky));
+                        g.DrawLine(pen, focus, new PointF(kx, ky));
                         break;
                     case DiagramStyle.POINTS:
                         // The ellipse is anchored at its corner and extends 4 px up and right of
                         // the point in the flipped space.
-                        g.FillEllipse(bs, kx, ky, 4, 4);
+                        g.FillEllipse(Brushes.Black, kx, ky, 4, 4);
                         break;
                 }
                 focus.X = kx;

@@ -152,8 +152,6 @@ namespace CalculatorCoreModule
             List<TreeElement> Elements = new List<TreeElement>();
             bool Rev = false;
             int K = 0;
-            TreeElement s = new TreeElement();
-            TreeElement t1 = new TreeElement();
             TreeElement t = new TreeElement();
             Expression Mode = Expression.NONE;
             double val;
@@ -167,10 +165,9 @@ namespace CalculatorCoreModule
             }
             res.sign = '0';
             res.type = ElementType.OPERATOR;
-            String str1 = String.Copy(str);
-            for (i = 0; i < str1.Length; i++)
+            for (i = 0; i < str.Length; i++)
             {
-                ch = str1[i];
+                ch = str[i];
                 // A factor starts only at a letter, digit or '(' and only while no operator is
                 // pending; a '-' opens a factor only at index 0, and that factor's ParseString
                 // applies it.
@@ -286,8 +283,6 @@ namespace CalculatorCoreModule
             bool Minus = false;
             bool SimpleMinus = false;
             int K = 0;
-            TreeElement s = new TreeElement();
-            TreeElement t1 = new TreeElement();
             TreeElement t = new TreeElement();
             Expression Mode = Expression.NONE;
             double val;
@@ -304,10 +299,9 @@ namespace CalculatorCoreModule
             }
             res.sign = '0';
             res.type = ElementType.OPERATOR;
-            String str1 = String.Copy(str);
-            for (i = 0; i < str1.Length; i++)
+            for (i = 0; i < str.Length; i++)
             {
-                ch = str1[i];
+                ch = str[i];
                 // A '-' before the first term marks it as negated; this is applied through
                 // SimpleMinus when the term is closed.
                 if ((ch == '-') && (Mode == Expression.NONE) && (!sign))
@@ -333,8 +327,8 @@ namespace CalculatorCoreModule
 
                         // A '-' right after 'E', or after 'e' that follows a digit, belongs to an
                         // exponent such as 1E-5 or 1e-5 and must not split terms. No term can
-                        // start at index 0 with a '-', so str1[i - 1] is always in range here.
-                        if ((ch == '-') && (str1[i - 1] == 'E' || (str1[i - 1] == 'e' && i > 1 && Char.IsDigit(str1[i - 2]))))
+                        // start at index 0 with a '-', so str[i - 1] is always in range here.
+                        if ((ch == '-') && (str[i - 1] == 'E' || (str[i - 1] == 'e' && i > 1 && Char.IsDigit(str[i - 2]))))
                         {
                             tmp = tmp + ch;
                             continue;
@@ -453,7 +447,6 @@ namespace CalculatorCoreModule
             double val;
             string Func = "";
             TreeElement res = new TreeElement();
-            TreeElement _res = new TreeElement();
 
 
             byte argmode = 0;
@@ -815,15 +808,13 @@ namespace CalculatorCoreModule
 
 
             {
-                String str3 = "";
                 t.l = rt; t.r = lt;
 
                 res.type = ElementType.OPERATOR;
                 res.l = t;
                 // Example: "a+b*c-d" gives t = a+b, o2 = '*', and the remainder "c-d" is parsed
                 // recursively, so the result is (a+b)*(c-d).
-                str3 += new string(InString, Curpos + 1, str.Length - Curpos - 1);
-                res.r = Formula.ProcessString(str3);
+                res.r = ProcessString(new string(InString, Curpos + 1, str.Length - Curpos - 1));
                 res.sign = o2;
                 return res;
             }

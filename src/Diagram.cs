@@ -22,7 +22,7 @@ namespace CalculatorCoreModule
             // are drawn higher.
             g.TranslateTransform(0, Height);
             g.ScaleTransform(1, -1);
-            bool flag1 = true;
+            bool firstPoint = true;
             // Axis lines are placed where y = 0 and x = 0 fall. Equal Min and Max values make
             // these divisions, and the ones below, produce infinities.
             g.DrawLine(Pens.Black, 0, (-MinY * Height) / (MaxY - MinY), Width, (-MinY * Height) / (MaxY - MinY));
@@ -35,10 +35,10 @@ namespace CalculatorCoreModule
                 kx = (pf.X - MinX) / (MaxX - MinX) * Width;
                 // The first point only sets the start, so the polyline draws a zero-length segment
                 // there.
-                if (flag1)
+                if (firstPoint)
                 {
                     focus = new PointF(kx, ky);
-                    flag1 = false;
+                    firstPoint = false;
                 }
                 switch (style)
                 {

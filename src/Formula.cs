@@ -34,11 +34,11 @@ namespace CalculatorCoreModule
         /// </summary>
         public static bool ParseNumericString(String str, out double val)       // парсинг числовой константы
         {
-            double _val = 0, deg = 0, min = 0;
+            double _val = 0, min = 0, sec = 0;
             bool d;
             int i, dos = 0;
             char c;
-            bool f = true;
+            bool atStart = true;
             String s = "";
             // TryParse uses the current culture, which is why ',' is collected below as a decimal
             // separator rather than '.'.
@@ -53,15 +53,15 @@ namespace CalculatorCoreModule
                 c = str[i];
                 // A '-' is accepted only before any digit has been read, so it can only be a
                 // leading sign.
-                if ((c == '-') && (f != false))
+                if ((c == '-') && (atStart != false))
                 {
-                    f = false; s = s + c;
+                    atStart = false; s = s + c;
                 }
                 else
 
                     if (Char.IsDigit(c) || c == 'E' || c == 'e' || c==',')   // собираем число из цифр
                 {
-                    f = false; s = s + c;
+                    atStart = false; s = s + c;
                 }
                 else
             if ((c == chDegree) && (dos == 0))
@@ -78,7 +78,7 @@ namespace CalculatorCoreModule
                 else
                   if ((c == chMinute) && (dos == 1))
                 {
-                    d = double.TryParse(s, out deg);
+                    d = double.TryParse(s, out min);
                     if (!d)
                     {
                         val = 0; return false;
@@ -89,7 +89,7 @@ namespace CalculatorCoreModule
                 else
                   if ((c == chSecond) && (dos == 2))
                 {
-                    d = double.TryParse(s, out min);
+                    d = double.TryParse(s, out sec);
                     if (!d)
                     {
                         val = 0; return false;
@@ -122,9 +122,9 @@ namespace CalculatorCoreModule
             // Example: 12°30′15″ gives 12 + 30/60 + 15/3600 = 12.504166…, and a leading '-'
             // negates the minutes and seconds as well.
             if (str.Trim().IndexOf('-') == 0)
-                _val = _val - deg / 60.0 - min / 3600.0;
+                _val = _val - min / 60.0 - sec / 3600.0;
             else
-                _val = _val + deg / 60.0 + min / 3600.0;
+                _val = _val + min / 60.0 + sec / 3600.0;
             // In radian mode the literal is treated as degrees and converted, so that a DMS angle
             // always means degrees.
             if (!UseDegrees)
@@ -454,11 +454,11 @@ namespace CalculatorCoreModule
             int NumArgs = 0;
             Expression ExprMode = Expression.NONE;
 
-            TreeElement rt = new TreeElement();
             TreeElement lt = new TreeElement();
+            TreeElement rt = new TreeElement();
             TreeElement t = new TreeElement();
-            TreeElement t1 = new TreeElement();
-            TreeElement s = new TreeElement();
+            TreeElement arg1 = new TreeElement();
+            TreeElement arg2 = new TreeElement();
             bool UseMinus = false;
             t.l = null; t.r = null;
             if (ParseNumericString(str, out val))
@@ -500,21 +500,21 @@ namespace CalculatorCoreModule
                             case Hand.LEFT:
                                 if (UseMinus)
                                 {
-                                    rt = TreeElement.NewFunction("minus", ParseString(tmp), null);
-                                    UseMinus = false;
-                                }
-                                else
-                                    rt = ParseString(tmp);
-                                Mode = Hand.MIDDLE;
-                                continue;
-                            case Hand.RIGHT:
-                                if (UseMinus)
-                                {
                                     lt = TreeElement.NewFunction("minus", ParseString(tmp), null);
                                     UseMinus = false;
                                 }
                                 else
                                     lt = ParseString(tmp);
+                                Mode = Hand.MIDDLE;
+                                continue;
+                            case Hand.RIGHT:
+                                if (UseMinus)
+                                {
+                                    rt = TreeElement.NewFunction("minus", ParseString(tmp), null);
+                                    UseMinus = false;
+                                }
+                                else
+                                    rt = ParseString(tmp);
                                 Mode = Hand.NEXT;
                                 continue;
                         }
@@ -564,11 +564,11 @@ namespace CalculatorCoreModule
                                 case Hand.LEFT:
                                     if (UseMinus)
                                     {
-                                        rt = TreeElement.NewFunction("minus", TreeElement.NewConstant(tmp), null);
+                                        lt = TreeElement.NewFunction("minus", TreeElement.NewConstant(tmp), null);
                                         UseMinus = false;
                                     }
                                     else
-                                        rt = TreeElement.NewConstant(tmp);
+                                        lt = TreeElement.NewConstant(tmp);
                                     Mode = Hand.MIDDLE;
                                     break;
                                 case Hand.RIGHT:
@@ -576,11 +576,11 @@ namespace CalculatorCoreModule
 
                                     if (UseMinus)
                                     {
-                                        lt = TreeElement.NewFunction("minus", TreeElement.NewConstant(tmp), null);
+                                        rt = TreeElement.NewFunction("minus", TreeElement.NewConstant(tmp), null);
                                         UseMinus = false;
                                     }
                                     else
-                                        lt = TreeElement.NewConstant(tmp);
+                                        rt = TreeElement.NewConstant(tmp);
                                     Mode = Hand.NEXT;
                                     break;
                             }
@@ -637,21 +637,21 @@ namespace CalculatorCoreModule
                             case Hand.LEFT:
                                 if (UseMinus)
                                 {
-                                    rt = TreeElement.NewFunction("minus", TreeElement.NewVariable(Func), null);
-                                    UseMinus = false;
-                                }
-                                else
-                                    rt = TreeElement.NewVariable(Func);
-                                Mode = Hand.MIDDLE;
-                                break;
-                            case Hand.RIGHT:
-                                if (UseMinus)
-                                {
                                     lt = TreeElement.NewFunction("minus", TreeElement.NewVariable(Func), null);
                                     UseMinus = false;
                                 }
                                 else
                                     lt = TreeElement.NewVariable(Func);
+                                Mode = Hand.MIDDLE;
+                                break;
+                            case Hand.RIGHT:
+                                if (UseMinus)
+                                {
+                                    rt = TreeElement.NewFunction("minus", TreeElement.NewVariable(Func), null);
+                                    UseMinus = false;
+                                }
+                                else
+                                    rt = TreeElement.NewVariable(Func);
                                 Mode = Hand.NEXT;
                                 break;
                         }
@@ -662,10 +662,10 @@ namespace CalculatorCoreModule
                 if (ExprMode == Expression.ARGS)
                 {
                     // Only the first top-level ';' separates arguments, so a call has at most two
-                    // arguments, stored in t1 and s.
+                    // arguments, stored in arg1 and arg2.
                     if ((ch == ';') && (argmode == 0) && (parentc == 0))
                     {
-                        t1 = ParseString(new string(InString, StartArgs, NumArgs));
+                        arg1 = ParseString(new string(InString, StartArgs, NumArgs));
                         argmode = 1;
                         StartArgs = i + 1;
                         NumArgs = 0;
@@ -681,30 +681,30 @@ namespace CalculatorCoreModule
                     if (ch == ')' && parentc == 0)
                     {
                         if (argmode == 0)
-                            t1 = ParseString(new string(InString, StartArgs, NumArgs));
+                            arg1 = ParseString(new string(InString, StartArgs, NumArgs));
                         else
-                            s = ParseString(new string(InString, StartArgs, NumArgs));
+                            arg2 = ParseString(new string(InString, StartArgs, NumArgs));
                         ExprMode = Expression.NONE;
                         switch (Mode)
                         {
                             case Hand.LEFT:
                                 if (UseMinus)
                                 {
-                                    rt = TreeElement.NewFunction("minus", TreeElement.NewFunction(Func, t1, s), null);
+                                    lt = TreeElement.NewFunction("minus", TreeElement.NewFunction(Func, arg1, arg2), null);
                                     UseMinus = false;
                                 }
                                 else
-                                    rt = TreeElement.NewFunction(Func, t1, s);
+                                    lt = TreeElement.NewFunction(Func, arg1, arg2);
                                 Mode = Hand.MIDDLE;
                                 continue;
                             case Hand.RIGHT:
                                 if (UseMinus)
                                 {
-                                    lt = TreeElement.NewFunction("minus", TreeElement.NewFunction(Func, t1, s), null);
+                                    rt = TreeElement.NewFunction("minus", TreeElement.NewFunction(Func, arg1, arg2), null);
                                     UseMinus = false;
                                 }
                                 else
-                                    lt = TreeElement.NewFunction(Func, t1, s);
+                                    rt = TreeElement.NewFunction(Func, arg1, arg2);
                                 Mode = Hand.NEXT;
                                 continue;
                         }
@@ -754,11 +754,11 @@ namespace CalculatorCoreModule
                 switch (Mode)
                 {
                     case Hand.LEFT:                       // если мы ждем первый операнд..
-                        rt = TreeElement.NewConstant(tmp);
+                        lt = TreeElement.NewConstant(tmp);
                         Mode = Hand.MIDDLE;
                         break;
                     case Hand.RIGHT:                      // второй операнд..
-                        lt = TreeElement.NewConstant(tmp);
+                        rt = TreeElement.NewConstant(tmp);
                         Mode = Hand.END;
                         break;
                 }
@@ -770,21 +770,21 @@ namespace CalculatorCoreModule
                     case Hand.LEFT:
                         if (UseMinus)
                         {
-                            rt = TreeElement.NewFunction("minus", TreeElement.NewVariable(tmp), null);
-                            UseMinus = false;
-                        }
-                        else
-                            rt = TreeElement.NewVariable(tmp);
-                        Mode = Hand.MIDDLE;
-                        break;
-                    case Hand.RIGHT:
-                        if (UseMinus)
-                        {
                             lt = TreeElement.NewFunction("minus", TreeElement.NewVariable(tmp), null);
                             UseMinus = false;
                         }
                         else
                             lt = TreeElement.NewVariable(tmp);
+                        Mode = Hand.MIDDLE;
+                        break;
+                    case Hand.RIGHT:
+                        if (UseMinus)
+                        {
+                            rt = TreeElement.NewFunction("minus", TreeElement.NewVariable(tmp), null);
+                            UseMinus = false;
+                        }
+                        else
+                            rt = TreeElement.NewVariable(tmp);
                         Mode = Hand.END;
                         break;
                 }
@@ -793,22 +793,22 @@ namespace CalculatorCoreModule
             if (o2 == '0')    // если второй операции нет
             {
                 // A lone operand with no operator is returned as is. Otherwise t is returned, and
-                // lt may still be its default node if the formula ended right after the operator.
+                // rt may still be its default node if the formula ended right after the operator.
                 if (o1=='0')
                     if (Mode == Hand.MIDDLE)
                 {
-                    return rt;
+                    return lt;
                 }
                 
-                t.l = rt;
-                t.r = lt;
+                t.l = lt;
+                t.r = rt;
                 return t;
                
             }
 
 
             {
-                t.l = rt; t.r = lt;
+                t.l = lt; t.r = rt;
 
                 res.type = ElementType.OPERATOR;
                 res.l = t;

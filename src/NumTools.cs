@@ -158,9 +158,9 @@ namespace CalculatorCoreModule
                 s.b[0] = -f(X);
                 s.b[1] = -g(X);
 
-                bool singl = s.Gauss();
+                bool solved = s.Gauss();
                 // After the message s.x holds zeros, so the check below stops the loop at X.
-                if (!singl) MessageBox.Show("Не возможно найти решение");
+                if (!solved) MessageBox.Show("Не возможно найти решение");
 
                 dx = s.x[0];
                 dy = s.x[1];
